@@ -477,6 +477,7 @@ namespace Ixtelin.GameScannerCommon
     /// only how a PropertyGrid-style editor shows the members, not the wire format.
     /// </summary>
     [DataContract(Namespace = "", Name = "GameSignature")]
+    [KnownType(typeof(System.Drawing.Size))]
     public class GameSignature
     {
         #region Member variables
