@@ -10,7 +10,8 @@ using Xunit;
 namespace Ixtelin.Tests
 {
 	/// <summary>
-	/// Every test of DataCaptureService shares its static AppConfig, so they run one at a time.
+	/// Tests of DataCaptureService share its static AppConfig and the current folder's DCS/ folder,
+	/// so they run one at a time.
 	/// </summary>
 	[CollectionDefinition("DCS", DisableParallelization = true)]
 	public class DcsCollection
@@ -61,6 +62,24 @@ namespace Ixtelin.Tests
 			Assert.Matches(@"^\d{4}-\d\d-\d\dT\d\d:\d\d:\d\dZ$", read["ixtelin.save_time"]);
 			Assert.Equal("7", read["game.build"]);
 			Assert.Equal("null", read["avro.codec"]);
+		}
+
+		[Fact]
+		public void SerializeAvroDataToFile_EachServiceWritesItsOwnConfigsClientId()
+		{
+			DataCaptureService.AppConfig = new AppConfig { ClientId = "client-shared" };
+			var sharedConfigService = new DataCaptureService("uuid-2", "user-token");
+			new DataCaptureService(new AppConfig { ClientId = "client-8" }, "uuid-3", "user-token");
+			Dictionary<string, string> sharedMetas;
+			Dictionary<string, string> firstMetas;
+
+			sharedConfigService.SerializeAvroDataToFile(Sessions(), null, Path.Combine(_folder, "shared.avro"));
+			_service.SerializeAvroDataToFile(Sessions(), null, Path.Combine(_folder, "first.avro"));
+			sharedConfigService.DeserializeAvroDataFromFile<GameSession>(Path.Combine(_folder, "shared.avro"), out sharedMetas);
+			_service.DeserializeAvroDataFromFile<GameSession>(Path.Combine(_folder, "first.avro"), out firstMetas);
+
+			Assert.Equal("client-shared", sharedMetas["ixtelin.pid"]);
+			Assert.Equal("client-7", firstMetas["ixtelin.pid"]);
 		}
 
 		[Fact]

@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Text;
 using Ixtelin.GameScannerCommon;
 using Xunit;
@@ -33,6 +36,19 @@ namespace Ixtelin.Tests
 			Assert.Equal("Quake", read.DisplayName);
 			Assert.NotNull(read.GameIcon);
 			Assert.Equal(SystemIcons.Application.Size, read.GameIcon.Size);
+		}
+
+		[Fact]
+		public void SerializeObject2Bytes_ListChangedWhileWrittenThrows()
+		{
+			var games = new List<GameInfo> { new GameInfo { INFO_DisplayName = "Quake" } };
+			IEnumerable<GameInfo> found = games.Select(g =>
+			{
+				games.Add(new GameInfo { INFO_DisplayName = "Doom" });
+				return g;
+			});
+
+			Assert.Throws<InvalidOperationException>(() => Common.SerializeObject2Bytes(typeof(IEnumerable<GameInfo>), found));
 		}
 
 		[Fact]

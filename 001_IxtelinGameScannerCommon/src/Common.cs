@@ -322,7 +322,7 @@ namespace Ixtelin.GameScannerCommon
             }
             catch (InvalidOperationException)
             {
-                return Common.SerializeObject2Bytes(objType, obj);
+                throw;
             }
         }
 

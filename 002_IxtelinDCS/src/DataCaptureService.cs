@@ -25,10 +25,12 @@ namespace Ixtelin.DCS
 		private static string _localIP;
 
 		/// <summary>
-		/// Shared by all instances. Each constructor overwrites it, and the two-argument
-		/// constructor sets it to null, which makes GetBasicMetas throw.
+		/// The config that the two-argument constructor gives its instance. Each instance keeps the
+		/// config it was created with.
 		/// </summary>
 		public static AppConfig AppConfig { get; set; }
+
+		private readonly AppConfig _appConfig;
 
 		public Schema Schema
 		{
@@ -48,7 +50,7 @@ namespace Ixtelin.DCS
 			private set;
 		}
 
-		public DataCaptureService(string uuid, string userToken) : this(null, uuid, userToken)
+		public DataCaptureService(string uuid, string userToken) : this(AppConfig, uuid, userToken)
 		{
 		}
 
@@ -59,7 +61,7 @@ namespace Ixtelin.DCS
 			{
 				throw new ArgumentNullException("UUID");
 			}
-			AppConfig = config;
+			_appConfig = config;
 			UUID = uuid;
 			UserToken = userToken;
 			GetLocalIP();
@@ -187,7 +189,7 @@ namespace Ixtelin.DCS
 		{
 			var records = new List<T>();
 			// FileMode.Open throws if the file does not exist.
-			using (var stream = new FileStream(dataFilePath, FileMode.Open))
+			using (var stream = new FileStream(dataFilePath, FileMode.Open, FileAccess.Read))
 			{
 				using (IFileReader<T> reader = DataFileReader<T>.OpenReader(stream))
 				{
@@ -208,7 +210,7 @@ namespace Ixtelin.DCS
 			where T : ISpecificRecord, new()
 		{
 			var records = new List<T>();
-			using (var stream = new FileStream(dataFilePath, FileMode.Open))
+			using (var stream = new FileStream(dataFilePath, FileMode.Open, FileAccess.Read))
 			{
 				using (IFileReader<T> reader = DataFileReader<T>.OpenReader(stream))
 				{
@@ -234,7 +236,7 @@ namespace Ixtelin.DCS
 			var records = new List<GenericRecord>();
 			await Task.Run(() =>
 				{
-					using (IFileReader<GenericRecord> reader = DataFileReader<GenericRecord>.OpenReader(dataFilePath))
+					using (IFileReader<GenericRecord> reader = DataFileReader<GenericRecord>.OpenReader(File.OpenRead(dataFilePath)))
 					{
 						while (reader.HasNext())
 							records.Add(reader.Next());
@@ -247,7 +249,7 @@ namespace Ixtelin.DCS
 			var metas = new Dictionary<string, string>();
 			await Task.Run(()=>
 				{
-					using (IFileReader<GenericRecord> reader = DataFileReader<GenericRecord>.OpenReader(dataFilePath))
+					using (IFileReader<GenericRecord> reader = DataFileReader<GenericRecord>.OpenReader(File.OpenRead(dataFilePath)))
 					{
 						ICollection<string> metaKeys = reader.GetMetaKeys();
 						foreach (var metaKey in metaKeys)
@@ -323,7 +325,7 @@ namespace Ixtelin.DCS
 		/// </summary>
 		public static System.Collections.Generic.IEnumerable<GenericRecord> ReadAvroFromFile(string filePath)
 		{
-			using (var reader = DataFileReader<GenericRecord>.OpenReader(filePath))
+			using (var reader = DataFileReader<GenericRecord>.OpenReader(File.OpenRead(filePath)))
 			{
 				while (reader.HasNext())
 				{
@@ -347,14 +349,14 @@ namespace Ixtelin.DCS
 			// call.
 			var uploadTicketJsonPath = Path.Combine(Environment.CurrentDirectory, "DCS\\ticket.json");
 			var ticket = DeserializeJsonData<Dictionary<string, string>>(uploadTicketJsonPath)["ticket"];
-			Dictionary<string, string> uploadUriBlock = await S3Uploader.GetUploadUriBlockAsync(accessToken, ticket, avroFilePath, AppConfig);
+			Dictionary<string, string> uploadUriBlock = await S3Uploader.GetUploadUriBlockAsync(accessToken, ticket, avroFilePath, _appConfig);
 			string uploadResult = await S3Uploader.PostAvroFileAsync(uploadUriBlock, avroFilePath);
 		}
 
 		private Dictionary<string, string> GetBasicMetas()
 		{
 			var metas = new Dictionary<string, string>();
-			AppConfig appConfig = AppConfig;
+			AppConfig appConfig = _appConfig;
 			metas.Add("ixtelin.uid", UUID);
 			metas.Add("ixtelin.pid", appConfig.ClientId);
 			metas.Add("ixtelin.save_time", FormatDateTime(DateTime.UtcNow));
@@ -435,12 +437,12 @@ namespace Ixtelin.DCS
 		{
 			try
 			{
-				_localIP = await IPHelper.GetExternalIPAsync();
+				_localIP = await IPHelper.GetExternalIPAsync(_appConfig);
 			}
 			catch {}
 		}
 
-		private static async Task<string> GetAccessTokenAsync(string uuid, string userToken)
+		private async Task<string> GetAccessTokenAsync(string uuid, string userToken)
 		{
 			string refreshTokenPath = System.IO.Path.Combine(Environment.CurrentDirectory, "DCS");
 			MakeSureDirectoryExist(refreshTokenPath);
@@ -451,7 +453,7 @@ namespace Ixtelin.DCS
 			// rewritten from a new UUID token request.
 			if (!File.Exists(refreshJson) || !File.Exists(ticketPath))
 			{
-				var tokensDic = await OAuth.GetTokenByUUIDAsync(uuid, userToken, AppConfig);
+				var tokensDic = await OAuth.GetTokenByUUIDAsync(uuid, userToken, _appConfig);
 				var refreshTokenDic = new Dictionary<string, string>();
 				refreshTokenDic.Add("refresh_token", tokensDic["refresh_token"]);
 				SerializeJsonData(refreshJson, refreshTokenDic);
@@ -465,7 +467,7 @@ namespace Ixtelin.DCS
 				try
 				{
 					var refreshToken = DeserializeJsonData<Dictionary<string, string>>(refreshJson)["refresh_token"];
-					var tokensDic = await OAuth.GetTokenByRefreshAsync(uuid, refreshToken, AppConfig);
+					var tokensDic = await OAuth.GetTokenByRefreshAsync(uuid, refreshToken, _appConfig);
 					var refreshTokenDic = new Dictionary<string, string>();
 					refreshTokenDic.Add("refresh_token", tokensDic["refresh_token"]);
 					// Only the refresh token is rewritten here. The ticket file keeps the value

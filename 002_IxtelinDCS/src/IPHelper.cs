@@ -8,12 +8,11 @@ namespace Ixtelin.DCS
 		private static readonly HttpClient Client = new HttpClient();
 
 		/// <summary>
-		/// Asks DataCaptureService.AppConfig.IPUrl for the external address; the body is the
-		/// address.
+		/// Asks config.IPUrl for the external address; the body is the address.
 		/// </summary>
-		public static async Task<string> GetExternalIPAsync()
+		public static async Task<string> GetExternalIPAsync(AppConfig config)
 		{
-			string body = await Client.GetStringAsync(DataCaptureService.AppConfig.IPUrl);
+			string body = await Client.GetStringAsync(config.IPUrl);
 			return body.Trim();
 		}
 	}
