@@ -306,23 +306,13 @@ namespace Ixtelin.GameScannerCommon
         /// </summary>
         public static byte[] SerializeObject2Bytes(Type objType, Object obj)
         {
-            try
+            using (MemoryStream memoryStream = new MemoryStream())
             {
-                {
-                    using (MemoryStream memoryStream = new MemoryStream())
-                    {
-                        DataContractSerializer serializer = new DataContractSerializer(objType);
-                        serializer.WriteObject(memoryStream, obj);
-                        // ToArray copies only the bytes written, not the stream's whole internal
-                        // buffer, so the array length is the real data length to put in the
-                        // header.
-                        return memoryStream.ToArray();
-                    }
-                }
-            }
-            catch (InvalidOperationException)
-            {
-                throw;
+                DataContractSerializer serializer = new DataContractSerializer(objType);
+                serializer.WriteObject(memoryStream, obj);
+                // ToArray copies only the bytes written, not the stream's whole internal buffer,
+                // so the array length is the real data length to put in the header.
+                return memoryStream.ToArray();
             }
         }
 
@@ -348,7 +338,7 @@ namespace Ixtelin.GameScannerCommon
                 }
                 catch (Exception e)
                 {
-                    System.Console.WriteLine("Deserializer - blew up: " + e.ToString());
+                    Console.WriteLine("Deserializer - blew up: " + e.ToString());
                 }
             }
 
