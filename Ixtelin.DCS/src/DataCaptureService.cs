@@ -19,10 +19,10 @@ namespace Ixtelin.DCS
 	public class DataCaptureService
 	{
 		/// <summary>
-		/// Static and filled asynchronously by GetLocalIP. Metas built before the lookup completes
-		/// omit ixtelin.originating_ip.
+		/// Static and filled asynchronously by GetExternalIP. Metas built before the lookup
+		/// completes omit ixtelin.originating_ip.
 		/// </summary>
-		private static string _localIP;
+		private static string _externalIP;
 
 		/// <summary>
 		/// The config that the two-argument constructor gives its instance. Each instance keeps the
@@ -64,7 +64,7 @@ namespace Ixtelin.DCS
 			_appConfig = config;
 			UUID = uuid;
 			UserToken = userToken;
-			GetLocalIP();
+			GetExternalIP();
 		}
 
 		/// <summary>
@@ -360,9 +360,9 @@ namespace Ixtelin.DCS
 			metas.Add("ixtelin.uid", UUID);
 			metas.Add("ixtelin.pid", appConfig.ClientId);
 			metas.Add("ixtelin.save_time", FormatDateTime(DateTime.UtcNow));
-			if (!string.IsNullOrEmpty(_localIP))
+			if (!string.IsNullOrEmpty(_externalIP))
 			{
-				metas.Add("ixtelin.originating_ip", _localIP);
+				metas.Add("ixtelin.originating_ip", _externalIP);
 			}
 			return metas;
 		}
@@ -430,14 +430,14 @@ namespace Ixtelin.DCS
 		private static readonly CultureInfo DateTimeCultureInfo = new CultureInfo("en-US");
 
 		/// <summary>
-		/// Not awaited by the constructor, and failures are ignored, which leaves _localIP
+		/// Not awaited by the constructor, and failures are ignored, which leaves _externalIP
 		/// unchanged.
 		/// </summary>
-		private async void GetLocalIP()
+		private async void GetExternalIP()
 		{
 			try
 			{
-				_localIP = await IPHelper.GetExternalIPAsync(_appConfig);
+				_externalIP = await IPHelper.GetExternalIPAsync(_appConfig);
 			}
 			catch {}
 		}
