@@ -343,22 +343,20 @@ namespace Ixtelin.DCS
 			// The file is rewritten with the send time before any network call, so it keeps the
 			// stamp even if the upload fails.
 			await SetSendTimeAsync(avroFilePath, DateTime.UtcNow);
-			var uuid = UUID;
-			var accessToken = await GetAccessTokenAsync(uuid, UserToken);
+			var accessToken = await GetAccessTokenAsync(UUID, UserToken);
 			// This ticket file is written by GetAccessTokenAsync, so it must be read after that
 			// call.
 			var uploadTicketJsonPath = Path.Combine(Environment.CurrentDirectory, "DCS\\ticket.json");
 			var ticket = DeserializeJsonData<Dictionary<string, string>>(uploadTicketJsonPath)["ticket"];
 			Dictionary<string, string> uploadUriBlock = await S3Uploader.GetUploadUriBlockAsync(accessToken, ticket, avroFilePath, _appConfig);
-			string uploadResult = await S3Uploader.PostAvroFileAsync(uploadUriBlock, avroFilePath);
+			await S3Uploader.PostAvroFileAsync(uploadUriBlock, avroFilePath);
 		}
 
 		private Dictionary<string, string> GetBasicMetas()
 		{
 			var metas = new Dictionary<string, string>();
-			AppConfig appConfig = _appConfig;
 			metas.Add("ixtelin.uid", UUID);
-			metas.Add("ixtelin.pid", appConfig.ClientId);
+			metas.Add("ixtelin.pid", _appConfig.ClientId);
 			metas.Add("ixtelin.save_time", FormatDateTime(DateTime.UtcNow));
 			if (!string.IsNullOrEmpty(_externalIP))
 			{
@@ -499,8 +497,8 @@ namespace Ixtelin.DCS
 
 		private static void SerializeJsonData(string filename, object data)
 		{
-			string fileJosnData = JsonConvert.SerializeObject(data, Formatting.Indented);
-			File.WriteAllText(filename, fileJosnData);
+			string fileJsonData = JsonConvert.SerializeObject(data, Formatting.Indented);
+			File.WriteAllText(filename, fileJsonData);
 		}
 
 		private static void MakeSureDirectoryExist(string dirPath)
