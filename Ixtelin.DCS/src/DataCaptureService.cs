@@ -323,7 +323,7 @@ namespace Ixtelin.DCS
 		/// <summary>
 		/// Lazy: the file stays open until enumeration finishes or the enumerator is disposed.
 		/// </summary>
-		public static System.Collections.Generic.IEnumerable<GenericRecord> ReadAvroFromFile(string filePath)
+		public static IEnumerable<GenericRecord> ReadAvroFromFile(string filePath)
 		{
 			using (var reader = DataFileReader<GenericRecord>.OpenReader(File.OpenRead(filePath)))
 			{
@@ -442,19 +442,19 @@ namespace Ixtelin.DCS
 
 		private async Task<string> GetAccessTokenAsync(string uuid, string userToken)
 		{
-			string refreshTokenPath = System.IO.Path.Combine(Environment.CurrentDirectory, "DCS");
-			MakeSureDirectoryExist(refreshTokenPath);
-			string refreshJson = System.IO.Path.Combine(refreshTokenPath, "refresh_token.json");
-			string ticketPath = System.IO.Path.Combine(refreshTokenPath, "ticket.json");
+			string dcsFolderPath = Path.Combine(Environment.CurrentDirectory, "DCS");
+			MakeSureDirectoryExist(dcsFolderPath);
+			string refreshTokenPath = Path.Combine(dcsFolderPath, "refresh_token.json");
+			string ticketPath = Path.Combine(dcsFolderPath, "ticket.json");
 
 			// Both files must exist to use the refresh path. If either is missing, both are
 			// rewritten from a new UUID token request.
-			if (!File.Exists(refreshJson) || !File.Exists(ticketPath))
+			if (!File.Exists(refreshTokenPath) || !File.Exists(ticketPath))
 			{
 				var tokensDic = await OAuth.GetTokenByUUIDAsync(uuid, userToken, _appConfig);
 				var refreshTokenDic = new Dictionary<string, string>();
 				refreshTokenDic.Add("refresh_token", tokensDic["refresh_token"]);
-				SerializeJsonData(refreshJson, refreshTokenDic);
+				SerializeJsonData(refreshTokenPath, refreshTokenDic);
 				var ticketDic = new Dictionary<string, string>();
 				ticketDic.Add("ticket", tokensDic["ticket"]);
 				SerializeJsonData(ticketPath, ticketDic);
@@ -464,13 +464,13 @@ namespace Ixtelin.DCS
 			{
 				try
 				{
-					var refreshToken = DeserializeJsonData<Dictionary<string, string>>(refreshJson)["refresh_token"];
+					var refreshToken = DeserializeJsonData<Dictionary<string, string>>(refreshTokenPath)["refresh_token"];
 					var tokensDic = await OAuth.GetTokenByRefreshAsync(uuid, refreshToken, _appConfig);
 					var refreshTokenDic = new Dictionary<string, string>();
 					refreshTokenDic.Add("refresh_token", tokensDic["refresh_token"]);
 					// Only the refresh token is rewritten here. The ticket file keeps the value
 					// from the last UUID request.
-					SerializeJsonData(refreshJson, refreshTokenDic);
+					SerializeJsonData(refreshTokenPath, refreshTokenDic);
 					return tokensDic["access_token"];
 				}
 				catch { }
@@ -478,7 +478,7 @@ namespace Ixtelin.DCS
 				// fetch a fresh refresh token and ticket by UUID.
 				await Task.Run(() => 
 					{
-						File.Delete(refreshJson);
+						File.Delete(refreshTokenPath);
 						File.Delete(ticketPath);
 					});
 				
